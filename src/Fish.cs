@@ -267,7 +267,7 @@ namespace Fishbowl
         public void WriteNetworkPacket(PacketWriter packetWriter, GameTime gameTime)
         {
             // Write the packet timestamp.
-            Packet.Write(packetWriter, PacketType.FishData);
+            Packet.Write(packetWriter, PacketType.Fish);
             // ReadNetworkPacket starts reading at this timestamp and expects the fields that
             // follow in this exact order.
             packetWriter.Write((float)gameTime.TotalGameTime.TotalSeconds);

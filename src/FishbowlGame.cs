@@ -22,9 +22,10 @@ namespace Fishbowl
             IsFixedTimeStep = false;
             graphics = new GraphicsDeviceManager(this);
             graphics.SynchronizeWithVerticalRetrace = false;
-            graphics.MinimumVertexShaderProfile = ShaderProfile.VS_1_1;
-            graphics.MinimumPixelShaderProfile = ShaderProfile.PS_1_1;
+            graphics.GraphicsProfile = GraphicsProfile.Reach;
             graphics.PreferMultiSampling = true;
+            // MonoGame asks for 32 samples before a device exists; GL visuals offer at most 4.
+            graphics.PreparingDeviceSettings += (sender, e) => e.GraphicsDeviceInformation.PresentationParameters.MultiSampleCount = 4;
             // These set the preferred 1280x720 back buffer.
             graphics.PreferredBackBufferWidth = 1280;
             graphics.PreferredBackBufferHeight = 720;

@@ -80,7 +80,7 @@ namespace Fishbowl
                 // darkens instead of turning see-through.
                 byte fade = TransitionAlpha;
 
-                spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
+                spriteBatch.Begin(blendState: BlendState.AlphaBlend);
 
                 spriteBatch.Draw(backgroundTexture, fullscreen, new Color(fade, fade, fade));
 

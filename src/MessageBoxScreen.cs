@@ -147,7 +147,7 @@ namespace Fishbowl
             ScreenManager.FadeBackBufferToBlack(TransitionAlpha * 2 / 3);
 
             // Fade the popup alpha during transitions.
-            Color color = new Color(255, 255, 255, TransitionAlpha);
+            Color color = new Color(255, 255, 255, (int)TransitionAlpha);
 
             spriteBatch.Begin();
 

@@ -145,9 +145,9 @@ namespace Fishbowl
                 (int)textSize.X + 64, (int)textSize.Y + 32);
             
             // Draw the messsage box
-            Color fadeColor = new Color(255, 255, 255, TransitionAlpha);
+            Color fadeColor = new Color(255, 255, 255, (int)TransitionAlpha);
  
-            spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
+            spriteBatch.Begin(blendState: BlendState.AlphaBlend);
             // Only the corner of background is used: the gradient starts 32 px left of and 16 px
             // above the text and is drawn at its own texture size.
             spriteBatch.Draw(gradientTexture,

@@ -7,8 +7,6 @@ using Microsoft.Xna.Framework.Net;
  
 namespace Fishbowl
 {
-    public delegate void OnUpdateEventHandler(object sender, PowerUp powerup);
-    public delegate void OnIntersectPearlEventHandler(object sender, NetworkGamer gamer);
     /// <summary>
     /// Drops one random power-up pearl at a fixed spot and gives it to the first fish that touches
     /// it. No second pearl drops while one is out.

@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Net;
-using Microsoft.Xna.Framework.Storage;
 using Microsoft.Xna.Framework.Input;
 
 namespace Fishbowl
@@ -206,7 +205,7 @@ namespace Fishbowl
                 {
                     string text = gamer.Gamertag;
 
-                    if (Type == GameType.DEATHMATCH)
+                    if (Type == GameType.Single)
                     {
                         spriteBatch.DrawString(font, "Winner", new Vector2(100, 250), Color.DarkBlue);
                         spriteBatch.DrawString(font, text, new Vector2(100, 300), Color.DarkBlue);
@@ -230,7 +229,7 @@ namespace Fishbowl
                     // With four players the three rows start at top, top + 100 and top + 200.
                     string text = gamer.Gamertag + " - " + fish.Points;
 
-                    if (Type == GameType.DEATHMATCH)
+                    if (Type == GameType.Single)
                     {
                         // The name sits 30 pixels below the top of its row so it lines up beside
                         // the fish sprite drawn at the row's top.

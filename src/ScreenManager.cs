@@ -89,7 +89,7 @@ namespace Fishbowl
 
             // When a song finishes and the player has stopped, the handler below starts the next
             // playlist track, so the music keeps going.
-            MediaPlayer.ActiveSongChanged += new EventHandler(MediaPlayer_ActiveSongChanged);
+            MediaPlayer.ActiveSongChanged += new EventHandler<EventArgs>(MediaPlayer_ActiveSongChanged);
 
             // Set only after base.Initialize, which loads content. Screens added before this point
             // are loaded by LoadContent, and screens added after it are loaded by AddScreen.
@@ -259,7 +259,7 @@ namespace Fishbowl
         {
             // The auto-advance handler is unhooked here. StartMusic does not hook it back, so
             // after this the playlist no longer moves on by itself.
-            MediaPlayer.ActiveSongChanged -= new EventHandler(MediaPlayer_ActiveSongChanged);
+            MediaPlayer.ActiveSongChanged -= new EventHandler<EventArgs>(MediaPlayer_ActiveSongChanged);
             MediaPlayer.Stop();
         }
 
@@ -336,7 +336,7 @@ namespace Fishbowl
             // Alpha is cast to a byte, so callers should pass 0 to 255; higher values wrap around.
             spriteBatch.Draw(blankTexture,
                              new Rectangle(0, 0, viewport.Width, viewport.Height),
-                             new Color(0, 0, 0, (byte)alpha));
+                             new Color((byte)0, (byte)0, (byte)0, (byte)alpha));
 
             spriteBatch.End();
         }

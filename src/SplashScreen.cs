@@ -115,7 +115,7 @@ namespace Fishbowl
             byte alpha = TransitionAlpha;
 
             // Drawn without blending because the title image covers the whole viewport.
-            spriteBatch.Begin(SpriteBlendMode.None);
+            spriteBatch.Begin(blendState: BlendState.Opaque);
 
             // Draw the title background image.
             spriteBatch.Draw(backgroundTexture, bounds, new Color(alpha, alpha, alpha));

@@ -1,0 +1,112 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+using Xunit;
+
+// One game, one window and one set of signed-in profiles at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Fishbowl.Tests
+{
+    /// <summary>
+    /// The real game, driven a frame at a time with a fixed 1/60 s step; keys are put into
+    /// MonoGame's own keyboard state, so the game's InputState reads them as a player's.
+    /// </summary>
+    class TestGame : FishbowlGame
+    {
+        static readonly List<Keys> keys = (List<Keys>)typeof(Keyboard)
+            .GetField("_keys", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+
+        static readonly TimeSpan frame = TimeSpan.FromSeconds(1 / 60.0);
+        TimeSpan total;
+
+        public TestGame()
+        {
+            keys.Clear();
+            RunOneFrame();
+        }
+
+        public ScreenManager Screens
+        {
+            get { return Components.OfType<ScreenManager>().Single(); }
+        }
+
+        public void Step(int frames = 1)
+        {
+            for (int i = 0; i < frames; i++)
+            {
+                total += frame;
+                GameTime gameTime = new GameTime(total, frame);
+                Update(gameTime);
+                Draw(gameTime);
+            }
+        }
+
+        public void Wait(double seconds)
+        {
+            Step((int)Math.Ceiling(seconds * 60));
+        }
+
+        /// <summary>
+        /// Presses and releases a key, then lets the screens settle.
+        /// </summary>
+        public void Press(Keys key, double settleSeconds = 0.6)
+        {
+            keys.Add(key);
+            Step();
+            keys.Remove(key);
+            Wait(settleSeconds);
+        }
+
+        /// <summary>
+        /// Moves the selection of the topmost menu to the entry with this text and selects it.
+        /// </summary>
+        public void Choose(string text, double settleSeconds = 0.6)
+        {
+            MenuScreen menu = Top<MenuScreen>();
+            int index = EntryTexts(menu).IndexOf(text);
+            Assert.True(index >= 0, text + " is not on " + menu.GetType().Name);
+
+            while (Field<int>(menu, "selectedEntry") != index)
+                Press(Keys.Down, 0);
+
+            Press(Keys.Enter, settleSeconds);
+        }
+
+        /// <summary>
+        /// The topmost screen of this type still in the manager.
+        /// </summary>
+        public T Top<T>() where T : GameScreen
+        {
+            return Screens.GetScreens().OfType<T>().LastOrDefault();
+        }
+
+        public GameScreen TopScreen
+        {
+            get { return Screens.GetScreens().Last(); }
+        }
+
+        public static List<string> EntryTexts(MenuScreen menu)
+        {
+            return Field<List<MenuEntry>>(menu, "menuEntries").Select(e => e.Text).ToList();
+        }
+
+        /// <summary>
+        /// A private field of the game's, for what no screen shows but its drawing.
+        /// </summary>
+        public static T Field<T>(object owner, string name)
+        {
+            for (Type type = owner.GetType(); type != null; type = type.BaseType)
+            {
+                FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic);
+                if (field != null)
+                    return (T)field.GetValue(owner);
+            }
+
+            throw new MissingFieldException(owner.GetType().Name, name);
+        }
+    }
+}
