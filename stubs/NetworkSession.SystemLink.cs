@@ -3,14 +3,12 @@
 // the host listens on FISHBOWL_SYSTEMLINK_PORT (default 14242), owns the session (gamer ids,
 // gamertags, machines, ready flags, state, properties), sends it whole to every client after each
 // change, answers Find's discovery requests and relays the clients' packets. Find asks only the
-// hosts in FISHBOWL_SYSTEMLINK_HOSTS (default 127.0.0.1); nothing is broadcast. A game that exits,
-// or is stopped by SIGTERM or SIGINT, without leaving still leaves, so its peers hear of it.
+// hosts in FISHBOWL_SYSTEMLINK_HOSTS (default 127.0.0.1); nothing is broadcast.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Net;
 using System.Net.Sockets;
-using System.Runtime.InteropServices;
 using System.Threading;
 using LiteNetLib;
 using LiteNetLib.Utils;
@@ -30,9 +28,6 @@ namespace Microsoft.Xna.Framework.Net
         private const byte DataMessage = 7;
         private const byte ToEveryone = 255;
         private const byte Channels = 8;
-
-        private static readonly List<NetworkSession> open = new List<NetworkSession>();
-        private static PosixSignalRegistration[] signals;
 
         private readonly NetDataWriter writer = new NetDataWriter();
         private readonly List<NetPeer> peers = new List<NetPeer>();
@@ -131,37 +126,7 @@ namespace Microsoft.Xna.Framework.Net
             manager.UnconnectedMessagesEnabled = isHost;
             if (!(port == 0 ? manager.Start() : manager.Start(port)))
                 return null;
-            Track(this);
             return manager;
-        }
-
-        /// <summary>
-        /// Remembers a session with a transport so that a game closed (or stopped by SIGTERM or
-        /// SIGINT) without leaving still tells the others.
-        /// </summary>
-        private static void Track(NetworkSession session)
-        {
-            lock (open)
-            {
-                open.Add(session);
-                if (signals != null)
-                    return;
-                AppDomain.CurrentDomain.ProcessExit += (sender, e) => LeaveAll();
-                signals = new PosixSignalRegistration[]
-                {
-                    PosixSignalRegistration.Create(PosixSignal.SIGTERM, context => LeaveAll()),
-                    PosixSignalRegistration.Create(PosixSignal.SIGINT, context => LeaveAll()),
-                };
-            }
-        }
-
-        private static void LeaveAll()
-        {
-            NetworkSession[] sessions;
-            lock (open)
-                sessions = open.ToArray();
-            foreach (NetworkSession session in sessions)
-                session.Dispose();
         }
 
         private void StartHost()
@@ -173,8 +138,6 @@ namespace Microsoft.Xna.Framework.Net
 
         private void StopNetwork()
         {
-            lock (open)
-                open.Remove(this);
             if (net == null)
                 return;
             // Stop sends every peer a disconnect: the host's ends the session for the clients.

@@ -216,12 +216,9 @@ namespace Microsoft.Xna.Framework.Net
         /// <summary>Leaves the session (the host's leaving ends it for everyone).</summary>
         public void Dispose()
         {
-            lock (open)
-            {
-                if (disposed)
-                    return;
-                disposed = true;
-            }
+            if (disposed)
+                return;
+            disposed = true;
             StopNetwork();
         }
 

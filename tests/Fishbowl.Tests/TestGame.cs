@@ -17,8 +17,17 @@ namespace Fishbowl.Tests
     /// </summary>
     class TestGame : FishbowlGame
     {
-        static readonly List<Keys> keys = (List<Keys>)typeof(Keyboard)
-            .GetField("_keys", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+        /// <summary>
+        /// The list of keys held down that each new game window hands MonoGame's keyboard.
+        /// </summary>
+        static List<Keys> keys
+        {
+            get
+            {
+                return (List<Keys>)typeof(Keyboard)
+                    .GetField("_keys", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+            }
+        }
 
         static readonly TimeSpan frame = TimeSpan.FromSeconds(1 / 60.0);
         TimeSpan total;
@@ -34,6 +43,9 @@ namespace Fishbowl.Tests
             get { return Components.OfType<ScreenManager>().Single(); }
         }
 
+        /// <summary>
+        /// Updates every frame but draws only the last, as software rendering is slow.
+        /// </summary>
         public void Step(int frames = 1)
         {
             for (int i = 0; i < frames; i++)
@@ -41,7 +53,8 @@ namespace Fishbowl.Tests
                 total += frame;
                 GameTime gameTime = new GameTime(total, frame);
                 Update(gameTime);
-                Draw(gameTime);
+                if (i == frames - 1)
+                    Draw(gameTime);
             }
         }
 
@@ -58,7 +71,7 @@ namespace Fishbowl.Tests
             keys.Add(key);
             Step();
             keys.Remove(key);
-            Wait(settleSeconds);
+            Step(Math.Max(1, (int)Math.Ceiling(settleSeconds * 60)));
         }
 
         /// <summary>
