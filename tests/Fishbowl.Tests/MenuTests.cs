@@ -12,14 +12,6 @@ namespace Fishbowl.Tests
     /// </summary>
     public class MenuTests
     {
-        static TestGame StartAtMainMenu()
-        {
-            TestGame game = new TestGame();
-            game.Wait(0.6);
-            game.Press(Keys.Enter);
-            return game;
-        }
-
         [Fact]
         public void StartShowsSplashWithMusicThenMainMenuOverBackground()
         {
@@ -42,7 +34,7 @@ namespace Fishbowl.Tests
         [Fact]
         public void MainMenuListsItsEntriesWrapsAroundAndGoesBackToSplash()
         {
-            using (TestGame game = StartAtMainMenu())
+            using (TestGame game = TestGame.AtMainMenu())
             {
                 MainMenuScreen menu = game.Top<MainMenuScreen>();
                 Assert.Equal(new[] { Resources.LocalMatch, Resources.PlayerMatch, Resources.SystemLink,
@@ -63,7 +55,7 @@ namespace Fishbowl.Tests
         [Fact]
         public void BackgroundBubblesRise()
         {
-            using (TestGame game = StartAtMainMenu())
+            using (TestGame game = TestGame.AtMainMenu())
             {
                 BubbleCollection bubbles = TestGame.Field<BubbleCollection>(game.Top<BackgroundScreen>(), "bubbles");
                 game.Wait(3);
@@ -74,7 +66,7 @@ namespace Fishbowl.Tests
         [Fact]
         public void PlayerMatchIsGreyedAndBuyIsRefusedWhileTheGameIsNotBought()
         {
-            using (TestGame game = StartAtMainMenu())
+            using (TestGame game = TestGame.AtMainMenu())
             {
                 MainMenuScreen menu = game.Top<MainMenuScreen>();
                 MenuEntry playerMatch = TestGame.Field<System.Collections.Generic.List<MenuEntry>>(menu, "menuEntries")[1];
@@ -108,7 +100,7 @@ namespace Fishbowl.Tests
         [Fact]
         public void SettingsBarsFollowLeftAndRightAndSetTheVolumes()
         {
-            using (TestGame game = StartAtMainMenu())
+            using (TestGame game = TestGame.AtMainMenu())
             {
                 game.Choose(Resources.Settings);
                 SettingScreen settings = Assert.IsType<SettingScreen>(game.TopScreen);
@@ -136,7 +128,7 @@ namespace Fishbowl.Tests
         [Fact]
         public void HelpOpensOverTheMenuAndEnterOrEscapeLeaves()
         {
-            using (TestGame game = StartAtMainMenu())
+            using (TestGame game = TestGame.AtMainMenu())
             {
                 game.Choose(Resources.Help);
                 Assert.IsType<HelpScreen>(game.TopScreen);
@@ -152,7 +144,7 @@ namespace Fishbowl.Tests
         [Fact]
         public void ExitGameStopsTheMusicAndClosesTheGame()
         {
-            using (TestGame game = StartAtMainMenu())
+            using (TestGame game = TestGame.AtMainMenu())
             {
                 bool exiting = false;
                 game.Exiting += (sender, e) => exiting = true;

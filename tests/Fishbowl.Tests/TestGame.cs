@@ -75,6 +75,38 @@ namespace Fishbowl.Tests
         }
 
         /// <summary>
+        /// Steps until the condition holds, running eachFrame first in every frame (another
+        /// machine's session, say); asynchronous network work takes real time.
+        /// </summary>
+        public void Until(Func<bool> condition, Action eachFrame = null, double seconds = 15)
+        {
+            System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+
+            while (clock.Elapsed.TotalSeconds < seconds)
+            {
+                if (eachFrame != null)
+                    eachFrame();
+                Step();
+                if (condition())
+                    return;
+                System.Threading.Thread.Sleep(5);
+            }
+
+            Assert.Fail("timed out; the top screen is " + TopScreen.GetType().Name);
+        }
+
+        /// <summary>
+        /// A new game past the splash screen, at the main menu.
+        /// </summary>
+        public static TestGame AtMainMenu()
+        {
+            TestGame game = new TestGame();
+            game.Wait(0.6);
+            game.Press(Keys.Enter);
+            return game;
+        }
+
+        /// <summary>
         /// Moves the selection of the topmost menu to the entry with this text and selects it.
         /// </summary>
         public void Choose(string text, double settleSeconds = 0.6)
