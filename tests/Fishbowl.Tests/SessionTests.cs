@@ -192,11 +192,11 @@ namespace Fishbowl.Tests
         public void TheHostEndingTheSessionTakesTheOthersToTheMainMenuWithTheReason()
         {
             UsePort(14303);
-            NetworkSession host = NetworkSession.Create(NetworkSessionType.SystemLink,
-                                                        new[] { Profile() }, 8, 0, new NetworkSessionProperties());
-            host.SessionProperties[0] = 0;
+            using (NetworkSession host = NetworkSession.Create(NetworkSessionType.SystemLink,
+                       new[] { Profile() }, 8, 0, new NetworkSessionProperties()))
             using (TestGame game = TestGame.AtMainMenu())
             {
+                host.SessionProperties[0] = 0;
                 game.Choose(Resources.SystemLink);
                 game.Choose(Resources.FindSessions, 0);
                 game.Until(() => game.TopScreen is JoinSessionScreen, host.Update);
