@@ -89,6 +89,12 @@ namespace Fishbowl.Tests
                     game.Step(2);
                     Assert.True(playerMatch.Enabled);
                     Assert.DoesNotContain(Resources.Buy, TestGame.EntryTexts(menu));
+
+                    // An offline profile is told it lacks what online play needs.
+                    SessionTests.Profile();
+                    game.Choose(Resources.PlayerMatch);
+                    Assert.Equal(Resources.ConfirmMarketplace, SessionTests.Message(game.TopScreen));
+                    Assert.Null(game.Top<CreateOrFindSessionScreen>());
                 }
                 finally
                 {
