@@ -59,10 +59,7 @@ namespace Fishbowl
                 ScreenManager.RemoveScreen(this);
 
                 foreach (GameScreen screen in screensToLoad)
-                {
-                    if (screen != null)
-                        ScreenManager.AddScreen(screen, ControllingPlayer);
-                }
+                    ScreenManager.AddScreen(screen, ControllingPlayer);
 
                 // The load was one long frame; the game's clock should not try to catch up.
                 ScreenManager.Game.ResetElapsedTime();

@@ -22,7 +22,6 @@ namespace Fishbowl
         /// Set by the SessionEnded event, acted on after the session's Update returns.
         /// </summary>
         string sessionEndMessage;
-        bool sessionEnded;
 
         #endregion
 
@@ -94,7 +93,7 @@ namespace Fishbowl
 
             networkSession.Update();
 
-            if (sessionEnded)
+            if (sessionEndMessage != null)
             {
                 Dispose();
 
@@ -136,8 +135,6 @@ namespace Fishbowl
                     sessionEndMessage = Resources.ErrorDisconnected;
                     break;
             }
-
-            sessionEnded = true;
         }
 
         #endregion

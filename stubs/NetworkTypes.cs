@@ -26,15 +26,11 @@ namespace Microsoft.Xna.Framework.Net
         public NetworkException() : base("A network operation failed.") { }
 
         public NetworkException(string message) : base(message) { }
-
-        public NetworkException(string message, Exception innerException) : base(message, innerException) { }
     }
 
     public class NetworkNotAvailableException : NetworkException
     {
         public NetworkNotAvailableException() : base("The network is not available.") { }
-
-        public NetworkNotAvailableException(string message) : base(message) { }
     }
 
     public class NetworkSessionJoinException : NetworkException
@@ -87,10 +83,6 @@ namespace Microsoft.Xna.Framework.Net
     {
         public PacketWriter() : base(new MemoryStream()) { }
 
-        public int Length { get { return (int)BaseStream.Length; } }
-
-        public int Position { get { return (int)BaseStream.Position; } set { BaseStream.Position = value; } }
-
         public void Write(Vector2 value)
         {
             Write(value.X);
@@ -110,10 +102,6 @@ namespace Microsoft.Xna.Framework.Net
     public class PacketReader : BinaryReader
     {
         public PacketReader() : base(new MemoryStream()) { }
-
-        public int Length { get { return (int)BaseStream.Length; } }
-
-        public int Position { get { return (int)BaseStream.Position; } set { BaseStream.Position = value; } }
 
         public Vector2 ReadVector2()
         {
