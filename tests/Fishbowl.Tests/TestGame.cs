@@ -115,8 +115,9 @@ namespace Fishbowl.Tests
             int index = EntryTexts(menu).IndexOf(text);
             Assert.True(index >= 0, text + " is not on " + menu.GetType().Name);
 
-            while (Field<int>(menu, "selectedEntry") != index)
+            for (int i = 0; i < 8 && Field<int>(menu, "selectedEntry") != index; i++)
                 Press(Keys.Down, 0);
+            Assert.Equal(index, Field<int>(menu, "selectedEntry"));
 
             Press(Keys.Enter, settleSeconds);
         }
