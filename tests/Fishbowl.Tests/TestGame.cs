@@ -49,13 +49,16 @@ namespace Fishbowl.Tests
         public void Step(int frames = 1)
         {
             for (int i = 0; i < frames; i++)
-            {
-                total += frame;
-                GameTime gameTime = new GameTime(total, frame);
-                Update(gameTime);
-                if (i == frames - 1)
-                    Draw(gameTime);
-            }
+                Advance(i == frames - 1);
+        }
+
+        void Advance(bool draw)
+        {
+            total += frame;
+            GameTime gameTime = new GameTime(total, frame);
+            Update(gameTime);
+            if (draw)
+                Draw(gameTime);
         }
 
         public void Wait(double seconds)
@@ -82,11 +85,11 @@ namespace Fishbowl.Tests
         {
             System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
 
-            while (clock.Elapsed.TotalSeconds < seconds)
+            for (int i = 0; clock.Elapsed.TotalSeconds < seconds; i++)
             {
                 if (eachFrame != null)
                     eachFrame();
-                Step();
+                Advance(i % 10 == 0);
                 if (condition())
                     return;
                 System.Threading.Thread.Sleep(5);
