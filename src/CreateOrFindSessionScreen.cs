@@ -126,12 +126,12 @@ namespace Fishbowl
             // Every branch assigns this, so one AddScreen at the end covers the busy screen and
             // the error screen alike.
             GameScreen screen;
+            AvailableNetworkSessionCollection availableSessions = null;
 
             try
             {
                 // Pick the first available session.
-                AvailableNetworkSessionCollection availableSessions =
-                    NetworkSession.EndFind(e.AsyncResult);
+                availableSessions = NetworkSession.EndFind(e.AsyncResult);
 
                 if (availableSessions.Count == 0)
                 {
@@ -175,6 +175,8 @@ namespace Fishbowl
             }
             catch (Exception exception)
             {
+                if (availableSessions != null)
+                    availableSessions.Dispose();
                 screen = new NetworkErrorScreen(exception);
             }
 

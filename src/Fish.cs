@@ -168,7 +168,7 @@ namespace Fishbowl
                 // Milliseconds is only the 0–999 component of the elapsed time, which is enough
                 // for per-frame steps.
                 frameCounter += gameTime.ElapsedGameTime.Milliseconds;
-                // The counter is only reset here, so a power-up granted mid-count expires early.
+                // The counter is reset here and by Flash, which takes the power-up away.
                 if (frameCounter >= POWERUPRATE)
                 {
                     frameCounter = 0;
@@ -529,6 +529,7 @@ namespace Fishbowl
         public void Flash(){
             Vibrator.Set();
             Powerup = PowerUp.None;
+            frameCounter = 0;
             Points = 0;
             flashing = true;
         }

@@ -77,6 +77,14 @@ namespace Fishbowl
 
             fishCollection.LoadContent(content);
         }
+
+        /// <summary>
+        /// The lobby is gone: profiles that sign in later are no business of its session.
+        /// </summary>
+        public override void UnloadContent()
+        {
+            SignedInGamer.SignedIn -= LocalGamer_SignedIn;
+        }
         #endregion
 
         #region Handle Event
@@ -146,19 +154,19 @@ namespace Fishbowl
 
                     if (Type == GameType.Team)
                     {
-                        // Teams are only computed by the host of a PlayerMatch session and then
-                        // sent to the others. In other session types, teams come from
-                        // CreateLocalTeams or the Up/Down keys.
-                        if (networkSession.SessionType == NetworkSessionType.PlayerMatch && networkSession.IsHost)
+                        // Teams are computed by the host of a networked session and then sent to
+                        // the others. In a local session, teams come from CreateLocalTeams or the
+                        // Up/Down keys.
+                        if (networkSession.SessionType != NetworkSessionType.Local && networkSession.IsHost)
                             CreateTeams();
                     }
                 }
 
                     // Read datas.
-                    LocalNetworkGamer localGamer = networkSession.LocalGamers[0];
-                    // Only the first local gamer's receive queue is drained here. Incoming data is
-                    // handled once per Update, not once per local gamer.
-                    ReadPackets(localGamer);
+                    // Every local gamer's receive queue is drained; the packets are the same for
+                    // each, and applying one twice changes nothing.
+                    foreach (LocalNetworkGamer localGamer in networkSession.LocalGamers)
+                        ReadPackets(localGamer);
 
                     // If the game has started, send each local player to the gameplay screen.
                     if (networkSession.SessionState == NetworkSessionState.Playing)
@@ -541,8 +549,8 @@ namespace Fishbowl
                     // all opponents are present, 8 on a screen (1 tv support team mode)
                     else
                     {
-                        // The split starts from Red and moves to Blue once Red has 4. The gamer
-                        // that triggers the switch is not added to either list.
+                        // The split starts from Red and moves to Blue once Red has 4, starting
+                        // with the gamer that triggers the switch.
                         turn = Team.Red;
                         foreach (NetworkGamer gamer in screen)
                         {
@@ -553,6 +561,7 @@ namespace Fishbowl
                             else
                             {
                                 turn = Team.Blue;
+                                teams[turn].Add(gamer);
                             }
                         }
                     }

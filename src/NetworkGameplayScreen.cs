@@ -633,8 +633,11 @@ namespace Fishbowl
                     else if (packetType == PacketType.Drain && shouldRead)
                     {
                         // Flash everyone!
-                        var fish = gamer.Tag as Fish;
-                        fish.Flash();
+                        foreach (NetworkGamer eachGamer in networkSession.AllGamers)
+                        {
+                            var fish = eachGamer.Tag as Fish;
+                            fish.Flash();
+                        }
                         continue;
                     }
                     else if (packetType == PacketType.Detonate && shouldRead)

@@ -296,22 +296,22 @@ namespace Fishbowl
                 Vector2 screenMid =
                     new Vector2(screenSize.X / 2, screenSize.Y / 2);
 
-                if (Location.X < 10)
+                if (state.Location.X < 10)
                 {
                     // Within 10 pixels of an edge the heading points at the screen centre. It is
                     // not normalized here; the next update scales it and normalizes it.
                     state.Direction = screenMid - state.Location;
                 }
-                else if (Location.X > screenSize.X - 10)
+                else if (state.Location.X > screenSize.X - 10)
                 {
                     state.Direction = screenMid - state.Location;
 
                 }
-                if (Location.Y < 10)
+                if (state.Location.Y < 10)
                 {
                     state.Direction = screenMid - state.Location;
                 }
-                else if (Location.Y > screenSize.Y - 10)
+                else if (state.Location.Y > screenSize.Y - 10)
                 {
                     state.Direction = screenMid - state.Location;
                 }
@@ -602,9 +602,8 @@ namespace Fishbowl
             float newAngle = (float)(Math.Atan2(newDir.Y, newDir.X));
 
             //Clamp it against the max turn movement
-            float clampedAngle = MathHelper.Clamp(newAngle,
-                WrapAngle(oldAngle - maxTurnRadians),
-                WrapAngle(oldAngle + maxTurnRadians));
+            float clampedAngle = oldAngle + MathHelper.Clamp(WrapAngle(newAngle - oldAngle),
+                -maxTurnRadians, maxTurnRadians);
 
             //Create and return new adjusted direction
             return new Vector2((float)Math.Cos(clampedAngle),

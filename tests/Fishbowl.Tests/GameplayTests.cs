@@ -158,6 +158,17 @@ namespace Fishbowl.Tests
                 shrimp.ResetThink();
                 shrimp.ReactTo(fish);
                 Assert.False(shrimp.Fleeing);
+
+                // Alone and without noise, a shrimp heading left (at ±π) keeps its heading.
+                parameters.moveInRandomDirInfluence = 0;
+                Shrimp lone = new Shrimp(1, new Texture2D(game.GraphicsDevice, 24, 12), 1280, 720, ref parameters);
+                MoveShrimp(lone, new Vector2(640, 360), -Vector2.UnitX);
+                for (int i = 0; i < 30; i++)
+                {
+                    lone.ResetThink();
+                    lone.UpdateLocal(frame);
+                }
+                Assert.InRange(lone.Direction.Y, -0.01f, 0.01f);
             }
         }
 
@@ -181,6 +192,16 @@ namespace Fishbowl.Tests
                 for (int i = 0; i < 5 * 60; i++)
                     fast.UpdateLocal(frame, Vector2.Zero);
                 Assert.Equal(PowerUp.None, fast.Powerup);
+
+                // A mine hit takes the power-up and its time with it: the next lasts its own five seconds.
+                fast.Powerup = PowerUp.Speed;
+                for (int i = 0; i < 4 * 60; i++)
+                    fast.UpdateLocal(frame, Vector2.Zero);
+                fast.Flash();
+                fast.Powerup = PowerUp.Points;
+                for (int i = 0; i < 4 * 60; i++)
+                    fast.UpdateLocal(frame, Vector2.Zero);
+                Assert.Equal(PowerUp.Points, fast.Powerup);
             }
         }
 

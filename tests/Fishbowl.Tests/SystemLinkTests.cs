@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Net;
 using Xunit;
@@ -13,6 +15,22 @@ namespace Fishbowl.Tests
     /// </summary>
     public class SystemLinkTests
     {
+        /// <summary>
+        /// Another machine, with the keyboard's profile, finds the game's session and joins it.
+        /// </summary>
+        static NetworkSession Join(TestGame game, NetworkSession host)
+        {
+            IAsyncResult find = NetworkSession.BeginFind(NetworkSessionType.SystemLink,
+                                                         new[] { SessionTests.Profile() }, null, null, null);
+            game.Until(() => find.IsCompleted);
+            AvailableNetworkSessionCollection found = NetworkSession.EndFind(find);
+            Assert.Equal(host.Host.Gamertag, Assert.Single(found).HostGamertag);
+
+            IAsyncResult join = NetworkSession.BeginJoin(found[0], null, null);
+            game.Until(() => join.IsCompleted);
+            return NetworkSession.EndJoin(join);
+        }
+
         [Fact]
         public void ASecondMachineFindsJoinsAndPlaysOneRoundWithTheHost()
         {
@@ -23,16 +41,7 @@ namespace Fishbowl.Tests
                 game.Choose(Resources.CreateMatch, 0);
                 game.Until(() => game.TopScreen is LobbyScreen);
                 NetworkSession host = SessionTests.SessionOf(game.TopScreen);
-
-                IAsyncResult find = NetworkSession.BeginFind(NetworkSessionType.SystemLink,
-                                                             new[] { SessionTests.Profile() }, null, null, null);
-                game.Until(() => find.IsCompleted);
-                AvailableNetworkSessionCollection found = NetworkSession.EndFind(find);
-                Assert.Equal(host.Host.Gamertag, Assert.Single(found).HostGamertag);
-
-                IAsyncResult join = NetworkSession.BeginJoin(found[0], null, null);
-                game.Until(() => join.IsCompleted);
-                NetworkSession client = NetworkSession.EndJoin(join);
+                NetworkSession client = Join(game, host);
                 LocalNetworkGamer other = client.LocalGamers[0];
                 game.Until(() => host.AllGamers.Count == 2 && client.AllGamers.Count == 2, client.Update);
                 Fish otherFish = Assert.IsType<Fish>(host.RemoteGamers[0].Tag);
@@ -94,6 +103,60 @@ namespace Fishbowl.Tests
                 var messages = TestGame.Field<List<string>>(
                     game.Components.OfType<MessageDisplayComponent>().Single(), "messages");
                 Assert.Contains(string.Format(Resources.MessageGamerLeft, gamertag), messages);
+            }
+        }
+
+        [Fact]
+        public void InATeamGameTheHostSendsEveryMachineEachGamersTeam()
+        {
+            SessionTests.UsePort(14305);
+            using (TestGame game = TestGame.AtMainMenu())
+            {
+                game.Choose(Resources.SystemLink);
+                game.Choose(Resources.CreateMatch, 0);
+                game.Until(() => game.TopScreen is LobbyScreen);
+                NetworkSession host = SessionTests.SessionOf(game.TopScreen);
+
+                // Machines of 1, 1 and 4 gamers: two join, and three more players sign in on the
+                // host's, whose lobby adds them.
+                NetworkSession first = Join(game, host);
+                NetworkSession second = Join(game, host);
+                Action update = () => { first.Update(); second.Update(); };
+                try
+                {
+                    for (int i = 0; i < 3; i++)
+                        Guide.ShowSignIn(1, false);
+                    game.Until(() => host.AllGamers.Count == 6 && first.AllGamers.Count == 6, update);
+
+                    game.Press(Keys.Y, 0);
+                    LocalNetworkGamer other = first.LocalGamers[0];
+                    PacketReader reader = new PacketReader();
+                    List<byte> teams = null;
+                    game.Until(() =>
+                    {
+                        while (other.IsDataAvailable)
+                        {
+                            NetworkGamer sender;
+                            other.ReceiveData(reader, out sender);
+                            if (reader.ReadPacketType() != PacketType.Team)
+                                continue;
+                            teams = Enumerable.Range(0, reader.ReadInt32()).Select(i => reader.ReadByte()).ToList();
+                            teams.AddRange(Enumerable.Range(0, reader.ReadInt32()).Select(i => reader.ReadByte()).ToList());
+                        }
+                        return teams != null;
+                    }, update);
+
+                    Assert.Equal(host.AllGamers.Select(g => g.Id).OrderBy(id => id), teams.OrderBy(id => id));
+                }
+                finally
+                {
+                    first.Dispose();
+                    second.Dispose();
+                    // Nothing signs a profile out, so the later tests' Local matches would take them.
+                    foreach (SignedInGamer gamer in Gamer.SignedInGamers.Where(g => g.PlayerIndex != PlayerIndex.One).ToList())
+                        typeof(GamerCollection<SignedInGamer>).GetMethod("Remove", BindingFlags.Instance | BindingFlags.NonPublic)
+                            .Invoke(Gamer.SignedInGamers, new object[] { gamer });
+                }
             }
         }
     }
