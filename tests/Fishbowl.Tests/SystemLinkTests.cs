@@ -16,6 +16,17 @@ namespace Fishbowl.Tests
     public class SystemLinkTests
     {
         /// <summary>
+        /// System Link, then its Create entry, as a player picks them; the game hosts the session.
+        /// </summary>
+        static NetworkSession CreateMatch(TestGame game)
+        {
+            game.Choose(Resources.SystemLink);
+            game.Choose(Resources.CreateMatch, 0);
+            game.Until(() => game.TopScreen is LobbyScreen);
+            return SessionTests.SessionOf(game.TopScreen);
+        }
+
+        /// <summary>
         /// Another machine, with the keyboard's profile, finds the game's session and joins it.
         /// </summary>
         static NetworkSession Join(TestGame game, NetworkSession host)
@@ -37,10 +48,7 @@ namespace Fishbowl.Tests
             SessionTests.UsePort(14304);
             using (TestGame game = TestGame.AtMainMenu())
             {
-                game.Choose(Resources.SystemLink);
-                game.Choose(Resources.CreateMatch, 0);
-                game.Until(() => game.TopScreen is LobbyScreen);
-                NetworkSession host = SessionTests.SessionOf(game.TopScreen);
+                NetworkSession host = CreateMatch(game);
                 NetworkSession client = Join(game, host);
                 LocalNetworkGamer other = client.LocalGamers[0];
                 game.Until(() => host.AllGamers.Count == 2 && client.AllGamers.Count == 2, client.Update);
@@ -112,10 +120,7 @@ namespace Fishbowl.Tests
             SessionTests.UsePort(14305);
             using (TestGame game = TestGame.AtMainMenu())
             {
-                game.Choose(Resources.SystemLink);
-                game.Choose(Resources.CreateMatch, 0);
-                game.Until(() => game.TopScreen is LobbyScreen);
-                NetworkSession host = SessionTests.SessionOf(game.TopScreen);
+                NetworkSession host = CreateMatch(game);
 
                 // Machines of 1, 1 and 4 gamers: two join, and three more players sign in on the
                 // host's, whose lobby adds them.
