@@ -44,13 +44,11 @@ namespace Fishbowl
                 bubble.Texture = Texture;
 
                 // The offset is 100 to 999.
-                var offset = m_Random.Next(100, 1000);
-                bubble.Offset = offset;
+                bubble.Offset = m_Random.Next(100, 1000);
 
                 // Paths must hold at least one curve by the first spawn. Next(0) returns 0, and
                 // Paths[0] throws on an empty list.
-                var pathIndex = m_Random.Next(Paths.Count);
-                bubble.Path = Paths[pathIndex];
+                bubble.Path = Paths[m_Random.Next(Paths.Count)];
 
                 m_Bubbles.Add(bubble);
             }

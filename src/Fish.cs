@@ -384,7 +384,7 @@ namespace Fishbowl
         {
             float elapsedTime = (float)gameTime.ElapsedGameTime.TotalSeconds;
             // The Speed power-up raises the turn rate from 4 to 9.
-            float turnRate = Powerup == PowerUp.Speed ? 4 * 2.25f : TURNRATE;
+            float turnRate = Powerup == PowerUp.Speed ? TURNRATE * 2.25f : TURNRATE;
 
             // Rotate to face net-controlled direction.
             state.Rotation = TurnToFace(state.Rotation, Input, turnRate * elapsedTime);

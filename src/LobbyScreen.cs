@@ -209,7 +209,7 @@ namespace Fishbowl
                         if (type == PacketType.FishType)
                         {
                             int fishID = packetReader.ReadInt32();
-                            Fish fish = (Fish)(sender.Tag);
+                            Fish fish = (Fish)sender.Tag;
                             // The old ID is kept so that an ID the collection cannot resolve,
                             // whether it returns null or throws, leaves the fish as it was.
                             int previousID = fish.TextureID;

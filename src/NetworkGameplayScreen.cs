@@ -677,7 +677,7 @@ namespace Fishbowl
                     }
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             { 
             }
         } 

@@ -148,14 +148,14 @@ namespace Fishbowl
                 // alone.
                 if (gamer.IsHost)
                 {
-                    if (input.IsMenuSelect((PlayerIndex?)gamer.SignedInGamer.PlayerIndex, out index))
+                    if (input.IsMenuSelect(gamer.SignedInGamer.PlayerIndex, out index))
                     {
                         // Ending the game returns the session to the lobby state, which Update
                         // then acts on.
                         networkSession.EndGame();
                     }
 
-                    if (input.IsMenuCancel((PlayerIndex?)gamer.SignedInGamer.PlayerIndex, out index))
+                    if (input.IsMenuCancel(gamer.SignedInGamer.PlayerIndex, out index))
                     {
                         // Any gamer may leave with cancel, whether host or not.
                         NetworkSessionComponent.LeaveSession(ScreenManager, gamer.SignedInGamer.PlayerIndex);
@@ -163,7 +163,7 @@ namespace Fishbowl
                 }
                 else
                 {
-                    if (input.IsMenuCancel((PlayerIndex?)gamer.SignedInGamer.PlayerIndex, out index))
+                    if (input.IsMenuCancel(gamer.SignedInGamer.PlayerIndex, out index))
                     {
                         NetworkSessionComponent.LeaveSession(ScreenManager, gamer.SignedInGamer.PlayerIndex);
                     }

@@ -345,7 +345,7 @@ namespace Fishbowl
             if (turnAngle < 0)
             {
                 //If angle is negative, turn by 180 degrees in direction of target
-                return rotation += MathHelper.Pi;
+                return rotation + MathHelper.Pi;
             }
 
             //turnAngle has to be positive here
@@ -377,16 +377,16 @@ namespace Fishbowl
                 difference += MathHelper.TwoPi;
 
             // Limit the turn rate by the time it's been since the last frame
-            turnRate *= (float)Math.Abs(difference);
+            turnRate *= Math.Abs(difference);
 
             // Implement the turn
             if (difference < 0)
             {
-                return rotation + (float)Math.Min(turnRate, -difference);
+                return rotation + Math.Min(turnRate, -difference);
             }
             else
             {
-                return rotation - (float)Math.Min(turnRate, difference);
+                return rotation - Math.Min(turnRate, difference);
             }
         }
 

@@ -11,27 +11,23 @@ namespace Microsoft.Xna.Framework.Net
         {
             // The byte cast keeps only the low 8 bits, so both enums must stay within 0–255 to
             // survive a round trip.
-            byte btype = (byte)(type);
-            writer.Write(btype);
+            writer.Write((byte)type);
         }
         public static void Write(this PacketWriter writer, Fishbowl.PowerUp powerup)
         {
-            byte bpowerup = (byte)(powerup);
-            writer.Write(bpowerup);
+            writer.Write((byte)powerup);
         }
  
         public static Fishbowl.PacketType ReadPacketType(this PacketReader reader)
         {
             // The cast does not check the value. A byte that matches no member yields an unnamed
             // enum value.
-            Fishbowl.PacketType type = (Fishbowl.PacketType)(reader.ReadByte());
-            return type;
+            return (Fishbowl.PacketType)reader.ReadByte();
         }
 
         public static Fishbowl.PowerUp ReadPowerUp(this PacketReader reader)
         {
-            Fishbowl.PowerUp powerup = (Fishbowl.PowerUp)(reader.ReadByte());
-            return powerup;
+            return (Fishbowl.PowerUp)reader.ReadByte();
         }
     }
 }
