@@ -234,8 +234,8 @@ namespace Fishbowl
                                 // If no gamer in the session has this id, First throws and the
                                 // outer catch ends the read loop, so any packets still queued wait
                                 // until the next Update.
-                                NetworkGamer senderTeam = networkSession.AllGamers.OfType<NetworkGamer>().Where(g => g.Id == id).First();
-                                Fish fishTeam = senderTeam.Tag as Fish;
+                                NetworkGamer teamGamer = networkSession.AllGamers.OfType<NetworkGamer>().Where(g => g.Id == id).First();
+                                Fish fishTeam = teamGamer.Tag as Fish;
                                 if (fishTeam != null)
                                     fishTeam.Group = Team.Blue;
                             }
@@ -244,8 +244,8 @@ namespace Fishbowl
                             for (int i = 0; i < redCount; ++i)
                             {
                                 byte id = packetReader.ReadByte();
-                                NetworkGamer senderTeam = networkSession.AllGamers.OfType<NetworkGamer>().Where(g => g.Id == id).First();
-                                Fish fishTeam = senderTeam.Tag as Fish;
+                                NetworkGamer teamGamer = networkSession.AllGamers.OfType<NetworkGamer>().Where(g => g.Id == id).First();
+                                Fish fishTeam = teamGamer.Tag as Fish;
                                 if (fishTeam != null)
                                     fishTeam.Group = Team.Red;
                             }
@@ -528,22 +528,22 @@ namespace Fishbowl
             teams[Team.Blue] = new List<NetworkGamer>();
             teams[Team.Red] = new List<NetworkGamer>();
 
-            // order screens by number of gamers was logged in
-            var screens = networkSession.AllGamers.OfType<NetworkGamer>().GroupBy(g => g.Machine).
+            // order machines by number of gamers was logged in
+            var machines = networkSession.AllGamers.OfType<NetworkGamer>().GroupBy(g => g.Machine).
                                              OrderBy(d => d.Count());
             // create teams
-            foreach (var screen in screens)
+            foreach (var machine in machines)
             {
                 // if team are full, next team
-                if (screen.Count() > 4 - teams[turn].Count)
+                if (machine.Count() > 4 - teams[turn].Count)
                 {
                     // This machine does not fit the current team, so the other team is tried.
                     turn = (turn == Team.Blue ? Team.Red : Team.Blue);
 
                     // maybe opponents are left, add them in (missing then others do)
-                    if (screen.Count() < 4 - teams[turn].Count)
+                    if (machine.Count() < 4 - teams[turn].Count)
                     {
-                        foreach (NetworkGamer gamer in screen)
+                        foreach (NetworkGamer gamer in machine)
                             teams[turn].Add(gamer);
                     }
                     // all opponents are present, 8 on a screen (1 tv support team mode)
@@ -552,7 +552,7 @@ namespace Fishbowl
                         // The split starts from Red and moves to Blue once Red has 4, starting
                         // with the gamer that triggers the switch.
                         turn = Team.Red;
-                        foreach (NetworkGamer gamer in screen)
+                        foreach (NetworkGamer gamer in machine)
                         {
                             if (teams[turn].Count < 4)
                             {
@@ -570,7 +570,7 @@ namespace Fishbowl
                 else
                 {
                     // All gamers on one machine join the same team while it has room.
-                    foreach (NetworkGamer gamer in screen)
+                    foreach (NetworkGamer gamer in machine)
                     {
                         teams[turn].Add(gamer);
                     }

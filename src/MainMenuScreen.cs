@@ -132,8 +132,8 @@ namespace Fishbowl
             }
             catch (Exception )
             {
-                MessageBoxScreen splashScreen = new MessageBoxScreen(Resources.ErrorGamerPrivilege,false);
-                ScreenManager.AddScreen(splashScreen, e.PlayerIndex);
+                MessageBoxScreen messageBox = new MessageBoxScreen(Resources.ErrorGamerPrivilege,false);
+                ScreenManager.AddScreen(messageBox, e.PlayerIndex);
             }
         }
         void BuyMenuEntry_Updating(object sender, EventArgs e)

@@ -87,8 +87,8 @@ namespace Fishbowl
             SpriteFont font = ScreenManager.Message;
             // Half the text size is subtracted from center to center the text. Example: text
             // 200×40 lands at (535, 330).
-            Vector2 viewportSize = font.MeasureString(message) / 2;
-            textPosition = new Vector2(center.X - viewportSize.X, center.Y - viewportSize.Y);
+            Vector2 halfTextSize = font.MeasureString(message) / 2;
+            textPosition = new Vector2(center.X - halfTextSize.X, center.Y - halfTextSize.Y);
         }
 
         #endregion

@@ -77,9 +77,9 @@ namespace Fishbowl
         /// <param name="gameTime"></param>
         public void Update(GameTime gameTime)
         {
-            float pElapsedSec = (float)gameTime.ElapsedGameTime.TotalSeconds;
+            float elapsedTime = (float)gameTime.ElapsedGameTime.TotalSeconds;
             // The elapsed-time scaling keeps the fall rate independent of frame rate.
-            Vector2 movement = Vector2.UnitY * moveSpeed * pElapsedSec;
+            Vector2 movement = Vector2.UnitY * moveSpeed * elapsedTime;
 
             Location += movement;
 

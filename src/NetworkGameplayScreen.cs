@@ -72,7 +72,7 @@ namespace Fishbowl
         GameType Type;
 
         int resetTimer = 0;
-        int PACKETRATE = 100;
+        const int PACKETRATE = 100;
 
         bool sendPacketThisFrame = false;
         #endregion
@@ -152,10 +152,10 @@ namespace Fishbowl
             for (int i = 0; i < networkSession.AllGamers.Count; ++i)
             {
                 NetworkGamer gamer = networkSession.AllGamers[i];
-                Fish Tag = gamer.Tag as Fish;
-                Tag.Name = ShortGamerTag(gamer.Gamertag);
-                Tag.Texture = content.Load<Texture2D>(@"fish\" + string.Format("fish{0}", Tag.TextureID));
-                Tag.Setup(i, viewport.Width, viewport.Height);
+                Fish fish = gamer.Tag as Fish;
+                fish.Name = ShortGamerTag(gamer.Gamertag);
+                fish.Texture = content.Load<Texture2D>(@"fish\" + string.Format("fish{0}", fish.TextureID));
+                fish.Setup(i, viewport.Width, viewport.Height);
             }
 
             flock = new Flock(shrimp, ScreenManager.GraphicsDevice.Viewport.Width, ScreenManager.GraphicsDevice.Viewport.Height, flockParams);
@@ -532,18 +532,18 @@ namespace Fishbowl
         void UpdateLocalGamer(GameTime gameTime, LocalNetworkGamer gamer, bool sendPacketThisFrame)
         {
             // Look up what fish this local player is controlling.
-            Fish Tag = gamer.Tag as Fish;
+            Fish fish = gamer.Tag as Fish;
 
             // Read the inputs controlling this fish.
             PlayerIndex playerIndex = gamer.SignedInGamer.PlayerIndex;
             Vector2 fishInput;
 
-            NetworkGameplayScreen.ReadfishInputs(playerIndex, out fishInput);
+            NetworkGameplayScreen.ReadFishInputs(playerIndex, out fishInput);
 
             // Apply the input to the fish.
-            Tag.UpdateLocal(gameTime, fishInput);
+            fish.UpdateLocal(gameTime, fishInput);
 
-            if (Tag.Points >= 100 && networkSession.SessionState == NetworkSessionState.Playing)
+            if (fish.Points >= 100 && networkSession.SessionState == NetworkSessionState.Playing)
             {
                 Packet.Write(packetWriter, PacketType.Over);
                 gamer.SendData(packetWriter, SendDataOptions.Reliable);
@@ -555,7 +555,7 @@ namespace Fishbowl
             // Send the new movement data to all remote gamers.
             if (sendPacketThisFrame)
             {
-                Tag.WriteNetworkPacket(packetWriter, gameTime);
+                fish.WriteNetworkPacket(packetWriter, gameTime);
                 gamer.SendData(packetWriter, SendDataOptions.InOrder);
             }
             
@@ -686,7 +686,7 @@ namespace Fishbowl
 
         #region Read inputs helpers
 
-        static void ReadfishInputs(PlayerIndex playerIndex, out Vector2 fishInput)
+        static void ReadFishInputs(PlayerIndex playerIndex, out Vector2 fishInput)
         {
             GamePadState currentGamePadState = GamePad.GetState(playerIndex);
             fishInput = currentGamePadState.ThumbSticks.Left;

@@ -35,12 +35,12 @@ namespace Fishbowl
             MenuEntry returnLobbyMenuEntry = new MenuEntry(Resources.ReturnToLobby);
             // The host's leave option is labelled as ending the session.
             string leaveSession = (networkSession != null && networkSession.IsHost) ? Resources.EndSession : Resources.LeaveSession;
-            MenuEntry ExitMenuEntry = new MenuEntry(leaveSession);
+            MenuEntry leaveSessionMenuEntry = new MenuEntry(leaveSession);
 
             // Hook up menu event handlers.
             resumeGameMenuEntry.Selected += OnCancel;
             quitGameMenuEntry.Selected += QuitGameMenuEntrySelected;
-            ExitMenuEntry.Selected += LeaveSessionMenuEntrySelected;
+            leaveSessionMenuEntry.Selected += LeaveSessionMenuEntrySelected;
 
             // Add entries to the menu.
             if (networkSession == null)
@@ -58,7 +58,7 @@ namespace Fishbowl
                 if (networkSession.IsHost)
                     MenuEntries.Add(returnLobbyMenuEntry);
 
-                MenuEntries.Add(ExitMenuEntry);
+                MenuEntries.Add(leaveSessionMenuEntry);
             }
         }
 

@@ -223,12 +223,12 @@ namespace Fishbowl
             float clockNow = (float)gameTime.TotalGameTime.TotalSeconds;
 
             // Calculate the time delta, smoothed over the last 100 samples
-            float clockDelta = clockNow - packetSendTime;
-            this.clockDelta.AddValue(clockDelta);
-            // The local clockDelta holds this packet's raw gap, which mixes latency with any fixed
-            // offset between the two clocks. Subtracting the rolling average of the field
-            // this.clockDelta removes the steady offset and leaves only this packet's jitter.
-            float smoothDelta = clockDelta - this.clockDelta.AverageValue;
+            float timeDifference = clockNow - packetSendTime;
+            clockDelta.AddValue(timeDifference);
+            // timeDifference holds this packet's raw gap, which mixes latency with any fixed
+            // offset between the two clocks. Subtracting the rolling average in clockDelta
+            // removes the steady offset and leaves only this packet's jitter.
+            float smoothDelta = timeDifference - clockDelta.AverageValue;
 
             // How far off are we from having the correct state?
             TimeSpan timeBehind = latency + TimeSpan.FromSeconds(smoothDelta);
@@ -453,21 +453,21 @@ namespace Fishbowl
             outLocation = new Vector2();
             float locationX = destLocation.X;
             float locationY = destLocation.Y;
-            float dist_ = Math.Abs(destLocation.X - srcLocation.X);
+            float distX = Math.Abs(destLocation.X - srcLocation.X);
             float distY = Math.Abs(destLocation.Y - srcLocation.Y);
 
             //Find the closest version of the location in the plane
             //to deal with edges
-            if (Math.Abs(screenSize.X - destLocation.X + srcLocation.X) < dist_)
+            if (Math.Abs(screenSize.X - destLocation.X + srcLocation.X) < distX)
             {
-                dist_ = screenSize.X - destLocation.X + srcLocation.X;
+                distX = screenSize.X - destLocation.X + srcLocation.X;
                 locationX = destLocation.X - screenSize.X;
             }
-            // This compares against dist_ as the first check may have left it, so the shift to the
+            // This compares against distX as the first check may have left it, so the shift to the
             // right wins only if it is nearer still.
-            if (Math.Abs(screenSize.X - srcLocation.X + destLocation.X) < dist_)
+            if (Math.Abs(screenSize.X - srcLocation.X + destLocation.X) < distX)
             {
-                dist_ = screenSize.X - srcLocation.X + destLocation.X;
+                distX = screenSize.X - srcLocation.X + destLocation.X;
                 locationX = destLocation.X + screenSize.X;
             }
 
