@@ -25,6 +25,9 @@ namespace Microsoft.Xna.Framework.Net
         /// <summary>Events waiting to be raised by the next Update.</summary>
         private readonly List<Action> pending = new List<Action>();
 
+        /// <summary>Profiles added on the host, waiting to join in the next Update.</summary>
+        private readonly List<SignedInGamer> joining = new List<SignedInGamer>();
+
         private NetworkSessionState state = NetworkSessionState.Lobby;
         private NetworkMachine localMachine;
         private byte nextGamerId;
@@ -201,6 +204,9 @@ namespace Microsoft.Xna.Framework.Net
             if (disposed)
                 return;
 
+            foreach (SignedInGamer gamer in joining)
+                AddGamer(nextGamerId++, gamer.Gamertag, localMachine, gamer, 0);
+            joining.Clear();
             UpdateNetwork();
 
             Action[] events = pending.ToArray();
@@ -222,7 +228,10 @@ namespace Microsoft.Xna.Framework.Net
             StopNetwork();
         }
 
-        /// <summary>Adds a newly signed-in profile of this machine as a gamer.</summary>
+        /// <summary>
+        /// Adds a newly signed-in profile of this machine as a gamer; on the host it joins in the
+        /// next Update, as a gamer of another machine does.
+        /// </summary>
         public void AddLocalGamer(SignedInGamer gamer)
         {
             if (gamer == null)
@@ -234,15 +243,17 @@ namespace Microsoft.Xna.Framework.Net
                 if (local.SignedInGamer == gamer)
                     return;
             }
+            if (joining.Contains(gamer))
+                return;
 
             if (!isHost)
             {
                 RequestLocalGamer(gamer);
                 return;
             }
-            if (allGamers.Count >= maxGamers)
+            if (allGamers.Count + joining.Count >= maxGamers)
                 throw new InvalidOperationException("The session is full.");
-            AddGamer(nextGamerId++, gamer.Gamertag, localMachine, gamer, 0);
+            joining.Add(gamer);
         }
 
         /// <summary>Moves every machine to Playing (host only).</summary>

@@ -74,6 +74,15 @@ namespace Fishbowl.Tests
                 Assert.StartsWith(gamer.Gamertag + " joined on ", Assert.Single(messages));
                 game.Wait(5.1);
                 Assert.Empty(messages);
+
+                // A second profile signs in on the frame before the lobby sends every fish: it
+                // joins with its fish in the next frame.
+                LobbyScreen lobby = game.Top<LobbyScreen>();
+                game.Until(() => TestGame.Field<int>(lobby, "framesSinceLastSend") == 19);
+                Guide.ShowSignIn(1, false);
+                game.Step();
+                Assert.Equal(2, session.LocalGamers.Count);
+                Assert.IsType<Fish>(session.LocalGamers[1].Tag);
             }
         }
 
