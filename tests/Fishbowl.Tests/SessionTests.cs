@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
@@ -44,6 +45,17 @@ namespace Fishbowl.Tests
         }
 
         /// <summary>
+        /// Signs out every profile but the keyboard's: nothing in the game signs one out, so the
+        /// later tests' matches would take them.
+        /// </summary>
+        internal static void SignOutOthers()
+        {
+            foreach (SignedInGamer gamer in Gamer.SignedInGamers.Where(g => g.PlayerIndex != PlayerIndex.One).ToList())
+                typeof(GamerCollection<SignedInGamer>).GetMethod("Remove", BindingFlags.Instance | BindingFlags.NonPublic)
+                    .Invoke(Gamer.SignedInGamers, new object[] { gamer });
+        }
+
+        /// <summary>
         /// Each test talks System Link on a port of its own.
         /// </summary>
         internal static void UsePort(int port)
@@ -79,10 +91,17 @@ namespace Fishbowl.Tests
                 // joins with its fish in the next frame.
                 LobbyScreen lobby = game.Top<LobbyScreen>();
                 game.Until(() => TestGame.Field<int>(lobby, "framesSinceLastSend") == 19);
-                Guide.ShowSignIn(1, false);
-                game.Step();
-                Assert.Equal(2, session.LocalGamers.Count);
-                Assert.IsType<Fish>(session.LocalGamers[1].Tag);
+                try
+                {
+                    Guide.ShowSignIn(1, false);
+                    game.Step();
+                    Assert.Equal(2, session.LocalGamers.Count);
+                    Assert.IsType<Fish>(session.LocalGamers[1].Tag);
+                }
+                finally
+                {
+                    SignOutOthers();
+                }
             }
         }
 

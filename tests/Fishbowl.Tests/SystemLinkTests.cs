@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
@@ -157,10 +156,7 @@ namespace Fishbowl.Tests
                 {
                     first.Dispose();
                     second.Dispose();
-                    // Nothing signs a profile out, so the later tests' Local matches would take them.
-                    foreach (SignedInGamer gamer in Gamer.SignedInGamers.Where(g => g.PlayerIndex != PlayerIndex.One).ToList())
-                        typeof(GamerCollection<SignedInGamer>).GetMethod("Remove", BindingFlags.Instance | BindingFlags.NonPublic)
-                            .Invoke(Gamer.SignedInGamers, new object[] { gamer });
+                    SessionTests.SignOutOthers();
                 }
             }
         }
